@@ -1,0 +1,63 @@
+using System;
+using CommandExempt;
+using Xunit;
+
+namespace Tests;
+
+public class DropTests
+{
+    private static Drop Drop(float decay = 0f, bool rental = false, bool command = true, bool delusion = false, bool plain = false) =>
+        new(command, delusion, plain, decay, rental);
+
+    [Theory]
+    [InlineData(false, false, false, 30f, false, true, true, false)]   // no Command flag
+    [InlineData(true, true, false, 30f, false, true, true, false)]     // Delusion
+    [InlineData(true, false, true, 30f, true, true, true, false)]      // already plain
+    [InlineData(true, false, false, 30f, false, true, false, true)]    // temporary, its switch on
+    [InlineData(true, false, false, 30f, false, false, true, false)]   // temporary, its switch off
+    [InlineData(true, false, false, 0f, true, true, true, true)]       // rental, its switch on
+    [InlineData(true, false, false, 0f, true, true, false, false)]     // rental, its switch off
+    [InlineData(true, false, false, 30f, true, false, true, true)]     // temporary rental: either switch
+    [InlineData(true, false, false, 30f, true, true, false, true)]
+    [InlineData(true, false, false, 0f, false, true, true, false)]     // DecayValue 0 is not temporary
+    [InlineData(true, false, false, -5f, false, true, true, false)]    // nor is a negative one
+    public void LandsAsItem(bool command, bool delusion, bool plain, float decay, bool rental,
+        bool temporaryItems, bool etherealItems, bool expected)
+    {
+        var drop = new Drop(command, delusion, plain, decay, rental);
+        Assert.Equal(expected, DropRules.LandsAsItem(drop, new Settings(temporaryItems, etherealItems)));
+    }
+
+    [Fact]
+    public void NullArgumentsThrow()
+    {
+        Assert.Throws<ArgumentNullException>(() => DropRules.LandsAsItem(null!, new Settings(true, true)));
+        Assert.Throws<ArgumentNullException>(() => DropRules.LandsAsItem(Drop(30f), null!));
+        Assert.Throws<ArgumentNullException>(() => DropRules.Kind(null!));
+    }
+
+    [Theory]
+    [InlineData(30f, true, "temporary and ethereal")]
+    [InlineData(30f, false, "temporary")]
+    [InlineData(0f, true, "ethereal")]
+    [InlineData(0f, false, "normal")]
+    public void Kind(float decay, bool rental, string expected) =>
+        Assert.Equal(expected, DropRules.Kind(Drop(decay, rental)));
+
+    [Fact]
+    public void DropLogShowsEachKindAtInfoOncePerRun()
+    {
+        var log = new DropLog();
+        Assert.True(log.ShowsAtInfo(Drop(30f)));
+        Assert.False(log.ShowsAtInfo(Drop(10f)));
+        Assert.True(log.ShowsAtInfo(Drop(30f, rental: true)));
+        log.NewRun();
+        Assert.True(log.ShowsAtInfo(Drop(30f)));
+    }
+
+    [Theory]
+    [InlineData(true, "ethereal Syringe landed as the item, not a Command Essence. Further ones this run are logged at Debug level.")]
+    [InlineData(false, "ethereal Syringe landed as the item, not a Command Essence.")]
+    public void Line(bool atInfo, string expected) =>
+        Assert.Equal(expected, DropLog.Line(Drop(rental: true), "Syringe", atInfo));
+}
