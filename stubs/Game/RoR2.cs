@@ -30,8 +30,6 @@ public static class PickupCatalog
         return def.pickupIndex;
     }
 
-    public static PickupDef? FindPickupDef(string internalName) => pickups.Find(def => def.internalName == internalName);
-
     public static PickupDef? GetPickupDef(PickupIndex index) =>
         index.value >= 0 && index.value < pickups.Count ? pickups[index.value] : null;
 }
