@@ -95,8 +95,8 @@ namespace BepInEx.Configuration
         /// <summary>The value saved under the key, else the default; the file is then written.</summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
-            var saved = this.saved.GetValueOrDefault((section, key));
-            var value = saved == null ? defaultValue : (T)Convert.ChangeType(saved, typeof(T), CultureInfo.InvariantCulture);
+            var text = saved.GetValueOrDefault((section, key));
+            var value = text == null ? defaultValue : (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
             var entry = new ConfigEntry<T>(this, value);
             entries.Add((section, key, description, () => entry.Value!));
             Save();
