@@ -11,9 +11,8 @@ namespace RoR2;
 
 public readonly record struct PickupIndex(int value);
 
-public sealed class PickupDef(PickupIndex pickupIndex, string internalName, string nameToken)
+public sealed class PickupDef(string internalName, string nameToken)
 {
-    public readonly PickupIndex pickupIndex = pickupIndex;
     public readonly string internalName = internalName;
     public readonly string nameToken = nameToken;
 }
@@ -25,9 +24,8 @@ public static class PickupCatalog
     /// <summary>The host's part: registers a pickup and gives its index.</summary>
     public static PickupIndex Register(string internalName, string nameToken)
     {
-        var def = new PickupDef(new PickupIndex(pickups.Count), internalName, nameToken);
-        pickups.Add(def);
-        return def.pickupIndex;
+        pickups.Add(new PickupDef(internalName, nameToken));
+        return new PickupIndex(pickups.Count - 1);
     }
 
     public static PickupDef? GetPickupDef(PickupIndex index) =>
