@@ -6,8 +6,7 @@ namespace Tests;
 
 public class DropTests
 {
-    private static Drop Drop(float decay = 0f, bool rental = false, bool command = true, bool delusion = false, bool plain = false) =>
-        new(command, delusion, plain, decay, rental);
+    private static Drop Drop(float decay, bool rental = false) => new(true, false, false, decay, rental);
 
     [Theory]
     [InlineData(false, false, false, 30f, false, true, true, false)]   // no Command flag
@@ -43,21 +42,4 @@ public class DropTests
     [InlineData(0f, false, "normal")]
     public void Kind(float decay, bool rental, string expected) =>
         Assert.Equal(expected, DropRules.Kind(Drop(decay, rental)));
-
-    [Fact]
-    public void DropLogShowsEachKindAtInfoOncePerRun()
-    {
-        var log = new DropLog();
-        Assert.True(log.ShowsAtInfo(Drop(30f)));
-        Assert.False(log.ShowsAtInfo(Drop(10f)));
-        Assert.True(log.ShowsAtInfo(Drop(30f, rental: true)));
-        log.NewRun();
-        Assert.True(log.ShowsAtInfo(Drop(30f)));
-    }
-
-    [Theory]
-    [InlineData(true, "ethereal Syringe landed as the item, not a Command Essence. Further ones this run are logged at Debug level.")]
-    [InlineData(false, "ethereal Syringe landed as the item, not a Command Essence.")]
-    public void Line(bool atInfo, string expected) =>
-        Assert.Equal(expected, DropLog.Line(Drop(rental: true), "Syringe", atInfo));
 }

@@ -22,13 +22,13 @@ public sealed class HostFixture
             File.Delete(ConfigPath);
         }
 
-        LoadOutput = Type(Host.Start);
+        LoadOutput = Printed(Host.Start);
     }
 
     public string LoadOutput { get; }
 
     /// <summary>What the action writes to standard output, where the plug-in logs.</summary>
-    public static string Type(Action action)
+    public static string Printed(Action action)
     {
         var console = Console.Out;
         var output = new StringWriter();
@@ -55,7 +55,7 @@ public class PluginTests(HostFixture host)
     private const string Note = " landed as the item, not a Command Essence.";
     private const string AtDebug = " Further ones this run are logged at Debug level.";
 
-    private static string Type(string line) => HostFixture.Type(() => Host.Command(line));
+    private static string Type(string line) => HostFixture.Printed(() => Host.Command(line));
 
     [Fact]
     public void LoadingBindsTheConfigPatchesAndSaysReady()
