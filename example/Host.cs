@@ -10,6 +10,7 @@ using System.Globalization;
 using BepInEx.Bootstrap;
 using CommandExempt;
 using RiskOfOptions;
+using RiskOfOptions.Options;
 using RoR2;
 using static RoR2.GenericPickupController;
 
@@ -18,7 +19,7 @@ namespace Example;
 public static class Host
 {
     private const string Commands =
-        "drop <internal name> [command] [delusion] [plain] [decay=<seconds>] [rental], run";
+        "drop <internal name> [command] [delusion] [plain] [decay=<seconds>] [rental], run, page [<label>]";
 
     private static readonly Dictionary<string, PickupIndex> pickups = [];
 
@@ -48,6 +49,9 @@ public static class Host
             case ["run"]:
                 NewRun();
                 break;
+            case ["page", .. var label]:
+                Page(string.Join(' ', label));
+                break;
             default:
                 Console.WriteLine($"Unknown command \"{line}\". The commands: {Commands}.");
                 break;
@@ -68,6 +72,40 @@ public static class Host
         Console.WriteLine("A run starts.");
         Run.onRunStartGlobal?.Invoke(new Run());
     }
+
+    /// <summary>
+    /// Prints the plug-in's Risk of Options page, or clicks the checkbox with that label and
+    /// prints it again.
+    /// </summary>
+    private static void Page(string label)
+    {
+        if (!ModSettingsManager.Pages.TryGetValue(Plugin.Guid, out var page))
+        {
+            Console.WriteLine("The plug-in has no settings page.");
+            return;
+        }
+
+        if (label == "")
+        {
+            Console.WriteLine($"{page.Name}: {page.Description}");
+            Console.WriteLine(page.Icon == null ? "no icon" : $"icon {page.Icon.texture.width}x{page.Icon.texture.height}");
+            page.Options.ForEach(PrintCheckBox);
+            return;
+        }
+
+        var option = page.Options.Find(option => option.Config.name == label);
+        if (option == null)
+        {
+            Console.WriteLine($"No checkbox is labelled {label}. The checkboxes: {string.Join(", ", page.Options.ConvertAll(option => option.Config.name))}.");
+            return;
+        }
+
+        option.Click();
+        PrintCheckBox(option);
+    }
+
+    private static void PrintCheckBox(CheckBoxOption option) =>
+        Console.WriteLine($"[{(option.Value ? 'x' : ' ')}] {option.Config.name}: {option.Config.description}");
 
     private static void Drop(string name, string[] flags)
     {
