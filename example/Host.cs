@@ -1,14 +1,17 @@
 /*
- * The host's part and no more. As BepInEx with Risk of Options installed, it loads that plug-in's
- * stand-in and then CommandExempt, so that its Awake runs. As the game, it registers a few pickups
+ * The host's part and no more. As BepInEx with Risk of Options and InLobbyConfig installed, it
+ * loads those plug-ins' stand-ins and then CommandExempt, so that its Awake runs. As the game, it registers a few pickups
  * with their texts, raises the game's load and starts a run. Command then does what a typed line
  * asks.
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using BepInEx.Bootstrap;
 using CommandExempt;
+using InLobbyConfig;
+using InLobbyConfig.Fields;
 using RiskOfOptions;
 using RiskOfOptions.Options;
 using RoR2;
@@ -19,13 +22,14 @@ namespace Example;
 public static class Host
 {
     private const string Commands =
-        "drop <internal name> [command] [delusion] [plain] [decay=<seconds>] [rental], run, page [<label>]";
+        "drop <internal name> [command] [delusion] [plain] [decay=<seconds>] [rental], run, page [<label>], lobby [<name>]";
 
     private static readonly Dictionary<string, PickupIndex> pickups = [];
 
     public static void Start()
     {
         Chainloader.Load(typeof(RiskOfOptionsPlugin));
+        Chainloader.Load(typeof(InLobbyConfigPlugin));
         Chainloader.Load(typeof(Plugin));
 
         Register("Syringe", "ITEM_SYRINGE_NAME", "Quick Syringe");
@@ -51,6 +55,9 @@ public static class Host
                 break;
             case ["page", .. var label]:
                 Page(string.Join(' ', label));
+                break;
+            case ["lobby", .. var name]:
+                Lobby(string.Join(' ', name));
                 break;
             default:
                 Console.WriteLine($"Unknown command \"{line}\". The commands: {Commands}.");
@@ -106,6 +113,45 @@ public static class Host
 
     private static void PrintCheckBox(CheckBoxOption option) =>
         Console.WriteLine($"[{(option.Value ? 'x' : ' ')}] {option.Config.name}: {option.Config.description}");
+
+    /// <summary>
+    /// Prints the InLobbyConfig panel, each entry with its sections of switches, or flips the
+    /// switch with that name and prints it again.
+    /// </summary>
+    private static void Lobby(string name)
+    {
+        var switches = ModConfigCatalog.Entries
+            .SelectMany(entry => entry.SectionFields.Values)
+            .SelectMany(fields => fields.OfType<BooleanConfigField>())
+            .ToList();
+        if (name == "")
+        {
+            foreach (var entry in ModConfigCatalog.Entries)
+            {
+                Console.WriteLine(entry.DisplayName);
+                foreach (var (section, fields) in entry.SectionFields)
+                {
+                    Console.WriteLine($"  {section}");
+                    fields.OfType<BooleanConfigField>().ToList().ForEach(PrintSwitch);
+                }
+            }
+
+            return;
+        }
+
+        var field = switches.Find(field => field.Name == name);
+        if (field == null)
+        {
+            Console.WriteLine($"No switch is named {name}. The switches: {string.Join(", ", switches.Select(field => field.Name))}.");
+            return;
+        }
+
+        field.Flip();
+        PrintSwitch(field);
+    }
+
+    private static void PrintSwitch(BooleanConfigField field) =>
+        Console.WriteLine($"    [{(field.Value ? 'x' : ' ')}] {field.Name}: {field.Tooltip}");
 
     private static void Drop(string name, string[] flags)
     {
