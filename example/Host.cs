@@ -1,8 +1,8 @@
 /*
  * The host's part and no more. As BepInEx with Risk of Options and InLobbyConfig installed, it
- * loads those plug-ins' stand-ins and then CommandExempt, so that its Awake runs. As the game, it registers a few pickups
- * with their texts, raises the game's load and starts a run. Command then does what a typed line
- * asks.
+ * loads those plug-ins' stand-ins and then CommandExempt, so that its Awake runs. As the game, it
+ * registers a few pickups with their texts, raises the game's load and starts a run. Command then
+ * does what a typed line asks.
  */
 using System;
 using System.Collections.Generic;
@@ -86,12 +86,7 @@ public static class Host
     /// </summary>
     private static void Page(string label)
     {
-        if (!ModSettingsManager.Pages.TryGetValue(Plugin.Guid, out var page))
-        {
-            Console.WriteLine("The plug-in has no settings page.");
-            return;
-        }
-
+        var page = ModSettingsManager.Pages[Plugin.Guid];
         if (label == "")
         {
             Console.WriteLine($"{page.Name}: {page.Description}");
