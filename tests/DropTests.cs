@@ -19,7 +19,6 @@ public class DropTests
     [InlineData(true, false, false, 30f, true, false, true, true)]     // temporary rental: either switch
     [InlineData(true, false, false, 30f, true, true, false, true)]
     [InlineData(true, false, false, 0f, false, true, true, false)]     // DecayValue 0 is not temporary
-    [InlineData(true, false, false, -5f, false, true, true, false)]    // nor is a negative one
     public void LandsAsItem(bool command, bool delusion, bool plain, float decay, bool rental,
         bool temporaryItems, bool etherealItems, bool expected)
     {

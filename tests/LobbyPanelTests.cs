@@ -1,11 +1,11 @@
 using System.Linq;
 using BepInEx.Bootstrap;
 using CommandExempt;
-using Example;
 using InLobbyConfig;
 using InLobbyConfig.Fields;
 using RoR2;
 using Xunit;
+using static Tests.HostFixture;
 
 namespace Tests;
 
@@ -24,14 +24,14 @@ public class LobbyPanelTests(HostFixture host)
             [(SettingTexts.Temporary.Label, SettingTexts.Temporary.Description, true), (SettingTexts.Ethereal.Label, SettingTexts.Ethereal.Description, true)],
             fields.Cast<BooleanConfigField>().Select(field => (field.Name, field.Tooltip, field.Value)));
 
-        HostFixture.Printed(() => Host.Command("lobby Ethereal items"));
+        Typed("lobby Ethereal items");
         try
         {
-            Assert.Contains("The game made a Command Essence of Tooth.", HostFixture.Printed(() => Host.Command("drop Tooth command rental")));
+            Assert.Contains("The game made a Command Essence of Tooth.", Typed("drop Tooth command rental"));
         }
         finally
         {
-            HostFixture.Printed(() => Host.Command("lobby Ethereal items"));
+            Typed("lobby Ethereal items");
         }
     }
 
@@ -42,7 +42,7 @@ public class LobbyPanelTests(HostFixture host)
         Chainloader.PluginInfos.Remove(LobbyPanel.InLobbyConfigGuid);
         try
         {
-            Assert.Equal("", HostFixture.Printed(() => RoR2Application.onLoad!()));
+            Assert.Equal("", Printed(() => RoR2Application.onLoad!()));
             Assert.Single(ModConfigCatalog.Entries);
         }
         finally

@@ -3,6 +3,7 @@ using System.IO;
 using CommandExempt;
 using Example;
 using Xunit;
+using static Tests.HostFixture;
 
 namespace Tests;
 
@@ -44,6 +45,9 @@ public sealed class HostFixture
 
         return output.ToString();
     }
+
+    /// <summary>What the example prints for one typed line.</summary>
+    public static string Typed(string line) => Printed(() => Host.Command(line));
 }
 
 [CollectionDefinition(nameof(HostFixture))]
@@ -55,8 +59,6 @@ public class PluginTests(HostFixture host)
     private const string Note = " landed as the item, not a Command Essence.";
     private const string AtDebug = " Further ones this run are logged at Debug level.";
 
-    private static string Type(string line) => HostFixture.Printed(() => Host.Command(line));
-
     [Fact]
     public void LoadingBindsTheConfigPatchesAndSaysReady()
     {
@@ -67,14 +69,14 @@ public class PluginTests(HostFixture host)
     [Fact]
     public void OnlyTemporaryAndEtherealCommandDropsLandAsItems()
     {
-        Assert.Contains("The game made Syringe, temporary (30 s).", Type("drop Syringe command decay=30"));
-        Assert.Contains("The game made Tooth, ethereal.", Type("drop Tooth command rental"));
-        Assert.Contains("The game made a Command Essence of Battery.", Type("drop Battery command"));
+        Assert.Contains("The game made Syringe, temporary (30 s).", Typed("drop Syringe command decay=30"));
+        Assert.Contains("The game made Tooth, ethereal.", Typed("drop Tooth command rental"));
+        Assert.Contains("The game made a Command Essence of Battery.", Typed("drop Battery command"));
 
         // Left as the game makes them, with no note from the plug-in.
-        var delusion = Type("drop Syringe command delusion decay=30");
+        var delusion = Typed("drop Syringe command delusion decay=30");
         Assert.Contains("The game made a Command Essence of Syringe.", delusion);
-        var plain = Type("drop Syringe command plain decay=30");
+        var plain = Typed("drop Syringe command plain decay=30");
         Assert.Contains("The game made Syringe, temporary (30 s).", plain);
         Assert.DoesNotContain(Note, delusion + plain);
     }
@@ -82,16 +84,16 @@ public class PluginTests(HostFixture host)
     [Fact]
     public void TheNoteIsAtInfoOncePerKindPerRun()
     {
-        Type("run");
-        Assert.Contains($"[Info: CommandExempt] temporary Quick Syringe{Note}{AtDebug}", Type("drop Syringe command decay=30"));
-        var next = Type("drop Syringe command decay=30");
+        Typed("run");
+        Assert.Contains($"[Info: CommandExempt] temporary Quick Syringe{Note}{AtDebug}", Typed("drop Syringe command decay=30"));
+        var next = Typed("drop Syringe command decay=30");
         Assert.Contains($"[Debug: CommandExempt] temporary Quick Syringe{Note}", next);
         Assert.DoesNotContain(AtDebug, next);
 
         // A token with no text shows the internal name.
-        Assert.Contains($"[Info: CommandExempt] ethereal Prototype{Note}{AtDebug}", Type("drop Prototype command rental"));
+        Assert.Contains($"[Info: CommandExempt] ethereal Prototype{Note}{AtDebug}", Typed("drop Prototype command rental"));
 
-        Type("run");
-        Assert.Contains($"[Info: CommandExempt] temporary Quick Syringe{Note}{AtDebug}", Type("drop Syringe command decay=30"));
+        Typed("run");
+        Assert.Contains($"[Info: CommandExempt] temporary Quick Syringe{Note}{AtDebug}", Typed("drop Syringe command decay=30"));
     }
 }

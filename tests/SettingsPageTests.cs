@@ -4,9 +4,9 @@ using System.Linq;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using CommandExempt;
-using Example;
 using RiskOfOptions;
 using Xunit;
+using static Tests.HostFixture;
 
 namespace Tests;
 
@@ -27,15 +27,15 @@ public class SettingsPageTests
     [Fact]
     public void ClickingASwitchOffKeepsTheNextDropAnEssenceAndSavesIt()
     {
-        HostFixture.Printed(() => Host.Command("page Temporary items"));
+        Typed("page Temporary items");
         try
         {
-            Assert.Contains("The game made a Command Essence of Syringe.", HostFixture.Printed(() => Host.Command("drop Syringe command decay=30")));
+            Assert.Contains("The game made a Command Essence of Syringe.", Typed("drop Syringe command decay=30"));
             Assert.Contains($"{SettingTexts.Temporary.Key} = False", File.ReadAllText(HostFixture.ConfigPath));
         }
         finally
         {
-            HostFixture.Printed(() => Host.Command("page Temporary items"));
+            Typed("page Temporary items");
         }
     }
 

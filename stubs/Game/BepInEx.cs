@@ -67,13 +67,12 @@ namespace BepInEx.Bootstrap
         public static Dictionary<string, PluginInfo> PluginInfos { get; } = [];
 
         /// <summary>The host's part: creates the plug-in, lists it and calls its Awake.</summary>
-        public static BaseUnityPlugin Load(Type type)
+        public static void Load(Type type)
         {
             var plugin = (BaseUnityPlugin)Activator.CreateInstance(type)!;
             PluginInfos[type.GetCustomAttribute<BepInPlugin>()!.GUID] = plugin.Info;
             type.GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 ?.Invoke(plugin, null);
-            return plugin;
         }
     }
 }

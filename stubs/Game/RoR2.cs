@@ -1,7 +1,7 @@
 /*
  * Stand-in for the game's own types (namespace RoR2): a plain one that lets the plug-in's code run.
  * The host registers its pickups and texts and raises onLoad and onRunStartGlobal. CreatePickup
- * does as the game does with the Artifact of Command, and keeps and prints what it made.
+ * does as the game does with the Artifact of Command, and prints what it made.
  */
 using System;
 using System.Collections.Generic;
@@ -64,23 +64,15 @@ public sealed class PickupDropletController(GenericPickupController.CreatePickup
 {
     private GenericPickupController.CreatePickupInfo createPickupInfo = createPickupInfo;
 
-    /// <summary>What CreatePickup made, for the caller.</summary>
-    public string? made;
-
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void CreatePickup()
     {
         var pickup = createPickupInfo.pickup;
         var name = PickupCatalog.GetPickupDef(pickup.pickupIndex)?.internalName ?? pickup.pickupIndex.ToString();
-        if ((createPickupInfo.artifactFlag & GenericPickupController.PickupArtifactFlag.COMMAND) != 0
-            && !pickup.ignoreArtifactBasedPickupReplacements)
-        {
-            made = $"a Command Essence of {name}";
-        }
-        else
-        {
-            made = name + (pickup.decayValue > 0f ? $", temporary ({pickup.decayValue} s)" : "") + (pickup.isRental ? ", ethereal" : "");
-        }
+        var made = (createPickupInfo.artifactFlag & GenericPickupController.PickupArtifactFlag.COMMAND) != 0
+                   && !pickup.ignoreArtifactBasedPickupReplacements
+            ? $"a Command Essence of {name}"
+            : name + (pickup.decayValue > 0f ? $", temporary ({pickup.decayValue} s)" : "") + (pickup.isRental ? ", ethereal" : "");
 
         Console.WriteLine($"The game made {made}.");
     }
