@@ -52,9 +52,8 @@ internal static class SettingsPage
 
     private static void AddSwitch(ConfigEntry<bool> entry, SettingText text)
     {
-        var source = entry;
         var config = new CheckBoxConfig { name = text.Label, description = text.Description };
-        ModSettingsManager.AddOption(new CheckBoxOption(source, config), Plugin.Guid, Plugin.Name);
+        ModSettingsManager.AddOption(new CheckBoxOption(entry, config), Plugin.Guid, Plugin.Name);
     }
 
     private static Sprite? LoadPackageIcon(string dllPath, ManualLogSource log)
