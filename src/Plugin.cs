@@ -43,8 +43,8 @@ public sealed class Plugin : BaseUnityPlugin
     {
         log = Logger;
 
-        temporaryItems = Config.Bind("General", SettingTexts.Temporary.Key, true, SettingTexts.Temporary.Description);
-        etherealItems = Config.Bind("General", SettingTexts.Ethereal.Key, true, SettingTexts.Ethereal.Description);
+        temporaryItems = Config.Bind(SettingTexts.Section, SettingTexts.Temporary.Key, true, SettingTexts.Temporary.Description);
+        etherealItems = Config.Bind(SettingTexts.Section, SettingTexts.Ethereal.Key, true, SettingTexts.Ethereal.Description);
 
         var createPickup = AccessTools.Method(typeof(PickupDropletController), nameof(PickupDropletController.CreatePickup), []);
         var infoField = AccessTools.Field(typeof(PickupDropletController), "createPickupInfo");
